@@ -1,0 +1,28 @@
+using System;
+using System.Diagnostics;
+
+namespace JalriTra {
+    public class AppServer : IAppServer
+    {
+        private readonly Action _reload;
+
+        public AppServer(IWorkerDelta appsDelta, IAppsIntances appsIntances)
+        {
+            // Each reload takes one fresh snapshot and applies it straight away, with nothing kept
+            // between calls.
+            _reload = () =>
+            {
+                Trace.TraceInformation("calling MakeStateSnapshot ...");
+                var appsDeltaSnapshot = appsDelta.MakeStateSnapshot();
+                Trace.TraceInformation("appsDeltaSnapshot=" + appsDeltaSnapshot);
+                
+                Trace.TraceInformation("calling ApplyDelta ...");
+                appsIntances.ApplyDelta(appsDeltaSnapshot);
+            };
+        }
+
+        public void Reload() {
+            _reload();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace JalriTra
+{
+	public interface IAppWorkerLauncherApplicationService
+	{
+		string WorkerExecutablePath { get; }
+		string WorkerProcesName { get; }
+
+		void Launch(string instanceKey, string processCode, string runtimeHash, string configHash, string version);
+	}
+}

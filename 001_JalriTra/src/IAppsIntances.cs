@@ -1,0 +1,7 @@
+namespace JalriTra
+{
+	public interface IAppsIntances
+	{
+		void ApplyDelta(WorkerDeltaSnapshotDto delta);
+	}
+}

@@ -1,0 +1,8 @@
+namespace JalriTra
+{
+	public interface IRunningEnvironmentInfo
+	{
+		string ExecutableLocation { get; }
+        
+	}
+}

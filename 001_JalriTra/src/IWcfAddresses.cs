@@ -1,0 +1,8 @@
+namespace JalriTra
+{
+	public interface IWcfAddresses
+	{
+		string MasterFeedUrl { get; }
+        
+	}
+}

@@ -1,0 +1,7 @@
+namespace JalriTra
+{
+	public interface IWcfWorkersFeedClientFactory
+	{
+		IWcfWorkersFeedClient New();
+	}
+}

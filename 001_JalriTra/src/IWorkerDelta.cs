@@ -1,0 +1,7 @@
+namespace JalriTra
+{
+	public interface IWorkerDelta
+	{
+		WorkerDeltaSnapshotDto MakeStateSnapshot();
+	}
+}

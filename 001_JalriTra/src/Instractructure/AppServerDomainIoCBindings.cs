@@ -1,0 +1,35 @@
+using Ninject.Modules;
+using JalriTra.Domain.RawWorkerConfigsRepository;
+using JalriTra.Domain.RawWorkerConfigsRepository.Factories;
+using JalriTra.Domain.RawWorkerConfigsRepository.Interfaces;
+using JalriTra.Instractructure.WorkerConfigs;
+
+namespace JalriTra.Instractructure
+{
+	/// <summary>
+	/// Every binding is a singleton, so each type has one shared instance per kernel.
+	/// </summary>
+	public class AppServerDomainIoCBindings : NinjectModule
+	{
+		public override void Load()
+		{
+			Bind<IAppServer>().To<AppServer>().InSingletonScope();
+			Bind<IWorkerConfigsRepository>().To<WorkerConfigsRepository>().InSingletonScope();
+
+			// Consumers of IRawWorkerConfigsRepository get the multi-source repository, not the
+			// web or file-system one.
+			Bind<IRawWorkerConfigsRepository>().To<MultiSourceRawWorkerConfigsRepository>().InSingletonScope();
+            Bind<IFileSystemWorkerDataCacheFactory>().To<FileSystemWorkerDataCacheFactory>().InSingletonScope();
+			// Self-bindings make the concrete web and file-system repositories resolvable by
+			// class, each as a singleton.
+			Bind<WebRawWrokerConfigsRepository>().To<WebRawWrokerConfigsRepository>().InSingletonScope();
+			Bind<FileSystemRawWorkerConfigsRepository>().To<FileSystemRawWorkerConfigsRepository>().InSingletonScope();
+
+			Bind<IAppsIntances>().To<AppsIntances>().InSingletonScope();
+			Bind<IWorkerDelta>().To<WorkersDelta>().InSingletonScope();
+			Bind<IWcfAddresses>().To<WcfAddresses>().InSingletonScope();
+			Bind<IEndPointDataFile>().To<EndPointDataFile>().InSingletonScope();
+			Bind<IEndPointFeedResourceClient>().To<EndPointFeedResourceClient>().InSingletonScope();
+		}
+	}
+}
