@@ -2,7 +2,6 @@ using Ninject.Modules;
 using JalriTra.Domain.RawWorkerConfigsRepository;
 using JalriTra.Domain.RawWorkerConfigsRepository.Factories;
 using JalriTra.Domain.RawWorkerConfigsRepository.Interfaces;
-using JalriTra.Instractructure.WorkerConfigs;
 
 namespace JalriTra.Instractructure
 {
