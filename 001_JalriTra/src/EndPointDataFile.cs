@@ -45,7 +45,7 @@ namespace JalriTra
         /// Finds the first Key element whose text equals keyName and takes the first Value under
         /// that Key's parent. A missing key yields null through the implicit string conversion.
         /// </summary>
-        private static string ExtractValueFromKey(string keyName, XDocument xEndPointConfigContent) {
+        public static string ExtractValueFromKey(string keyName, XDocument xEndPointConfigContent) {
             var value = xEndPointConfigContent.Descendants("Key")
                 .Where(k => k.Value == keyName).FirstOrDefault()?.Parent?.Descendants("Value").FirstOrDefault()?.Value;
 

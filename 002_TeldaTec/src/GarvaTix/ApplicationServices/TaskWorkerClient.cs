@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using System.Threading;
-using CloudStairsRuntime.Domain;
+using GaltaNorRuntime.Domain;
 using TeldaTec.ApplicationServices.Worker.Factories;
 
 namespace GarvaTix.ApplicationServices

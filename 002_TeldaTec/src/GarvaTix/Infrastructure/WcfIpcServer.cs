@@ -4,7 +4,7 @@ using System.Linq;
 using System.ServiceModel;
 using GarvaTix.Domain.WorkerClient;
 using GarvaTix.Domain.WorkerShared;
-using CloudStairsRuntime.Domain;
+using GaltaNorRuntime.Domain;
 
 namespace GarvaTix.Infrastructure
 {

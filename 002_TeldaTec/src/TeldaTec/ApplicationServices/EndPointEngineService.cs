@@ -7,10 +7,11 @@ using Autofac;
 using GaltaNorEndPointCore.Domain.Messeging;
 using TeldaTec.DomainServices;
 using GaltaNorRuntime.Domain;
+using TeldaTec.Infrastructure.Runtime.Abstract;
 
 namespace TeldaTec.ApplicationServices
 {		
-	internal class EndPointEngineService : EndPointConfigContextService
+	internal class EndPointEngineService : EndPointConfigContextService, IProgram
 	{
 		MessageRouter _messageRouter;
 		private readonly IEnumerable<IExternalService> _externalServices;
@@ -39,6 +40,8 @@ namespace TeldaTec.ApplicationServices
 
 			return container;
 		}
+
+		public string Name => "ZalraVoEndPoint";
 
 		public void Start()
 		{

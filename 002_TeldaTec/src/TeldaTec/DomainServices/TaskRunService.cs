@@ -7,7 +7,6 @@ using GaltaNorEndPointCore.Domain;
 using GaltaNorEndPointCore.Domain.Repositories.Environments;
 using GaltaNorEndPointCore.Infrastructure;
 using TeldaTec.Infrastructure;
-using TeldaTec.Infrastructure.AppDomain;
 using TeldaTec.Infrastructure.Worker;
 using GaltaNorRuntime.Domain;
 using GaltaNorRuntime.InfrastructureServices;

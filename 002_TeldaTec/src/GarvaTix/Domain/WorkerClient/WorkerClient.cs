@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using GarvaTix.Domain.WorkerShared;
-using CloudStairsRuntime.Domain;
+using GaltaNorRuntime.Domain;
 using TeldaTec.Domain.Worker.ErrorHandling;
 using Autofac.Features.OwnedInstances;
 
@@ -32,7 +32,7 @@ namespace GarvaTix.Domain.WorkerClient
             _errorPolicy = errorPolicy;
         }
 
-        public string RunTask(string taskRunTemplateXml, CloudStairsRuntime.Domain.TaskRunCallbacks taskRunCallbaks, CancellationToken cancellationToken)
+        public string RunTask(string taskRunTemplateXml, GaltaNorRuntime.Domain.TaskRunCallbacks taskRunCallbaks, CancellationToken cancellationToken)
         {
             string result = null;
             // The server is opened before the worker starts, because the worker connects to the

@@ -1,15 +1,15 @@
 using System;
 using System.Linq;
-using CloudStairsRuntime.Domain;
+using GaltaNorRuntime.Domain;
 using System.Diagnostics;
-using CloudStairsEndPointCore.Domain;
-using CloudStairsEndPointCore.Domain.BusinessTasks;
-using CloudStairsEndPointCore.Domain.BusinessTasks.Runtime;
-using CloudStairsEndPointCore.Domain.BusinessTasks.Template;
-using CloudStairsRuntimeCore.Domain.Services;
-using CloudStairsEndPointCore.Domain.BusinessTasks.Runtime.Templates;
-using CloudStairsEndPointCore.Domain.Repositories.Environments;
-using CloudStairsRuntime.Infrastructure;
+using GaltaNorEndPointCore.Domain;
+using GaltaNorEndPointCore.Domain.BusinessTasks;
+using GaltaNorEndPointCore.Domain.BusinessTasks.Runtime;
+using GaltaNorEndPointCore.Domain.BusinessTasks.Template;
+using GaltaNorRuntimeCore.Domain.Services;
+using GaltaNorEndPointCore.Domain.BusinessTasks.Runtime.Templates;
+using GaltaNorEndPointCore.Domain.Repositories.Environments;
+using GaltaNorRuntime.Infrastructure;
 using GarvaTix.Domain.WorkerShared;
 using Autofac.Features.OwnedInstances;
 

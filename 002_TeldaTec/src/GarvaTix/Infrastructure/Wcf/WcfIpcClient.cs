@@ -2,7 +2,7 @@ using System;
 using GarvaTix.Domain.WorkerServer;
 using GarvaTix.Domain.WorkerShared;
 using System.ServiceModel;
-using CloudStairsRuntime.Domain;
+using GaltaNorRuntime.Domain;
 
 namespace GarvaTix.Infrastructure.Wcf
 {

@@ -1,10 +1,10 @@
-using CloudStairsRuntime.InfrastructureServices;
+using GaltaNorRuntime.InfrastructureServices;
 using System.Collections.Generic;
 using System.Linq;
 using TeldaTec.Repositories.Files;
-using CloudStairsEndPointCore.Domain.Repositories.Environments;
-using CloudStairsEndPointCore.Domain.BusinessTasks.Settings;
-using CloudStairsEndPointCore.Infrastructure.Storage;
+using GaltaNorEndPointCore.Domain.Repositories.Environments;
+using GaltaNorEndPointCore.Domain.BusinessTasks.Settings;
+using GaltaNorEndPointCore.Infrastructure.Storage;
 using System;
 
 

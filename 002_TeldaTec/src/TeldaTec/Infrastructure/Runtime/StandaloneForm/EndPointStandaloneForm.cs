@@ -56,6 +56,8 @@ namespace TeldaTec.Infrastructure.Runtime.StandaloneForm
         {
             // Must be set before Application.Exit, or FormClosing would cancel the close.
             _allowExitApp = true;
+            // Takes the icon out of the tray now; left to the finalizer, it is never removed cleanly.
+            notifyIcon1.Dispose();
             Application.Exit();
         }
 
