@@ -24,7 +24,7 @@ namespace JalriTra
         /// file never changes them.
         /// </summary>
         public bool Load() {
-            var epCfgContent = _fileSystem.ReadAllText("Config/galtanor_endpoint_data.xml", System.Text.Encoding.UTF8);
+            var epCfgContent = _fileSystem.ReadAllText("config/galtanor_endpoint_data.xml", System.Text.Encoding.UTF8);
             if(epCfgContent == null) return false;
 
             var xEndPointConfigContent = XDocument.Parse(epCfgContent);
