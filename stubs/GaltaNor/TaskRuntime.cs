@@ -2,7 +2,6 @@
 // on-premises environment and runs its steps there. A plain replacement, not the real engine.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Threading.Tasks;

@@ -56,7 +56,8 @@ namespace TeldaTec.Infrastructure.Runtime.StandaloneForm
         {
             // Must be set before Application.Exit, or FormClosing would cancel the close.
             _allowExitApp = true;
-            // Takes the icon out of the tray now; left to the finalizer, it is never removed cleanly.
+            // Mono's NotifyIcon does not join the form's components, so nothing else disposes it; left to
+            // the finalizer at exit, it keeps the process from ending.
             notifyIcon1.Dispose();
             Application.Exit();
         }
