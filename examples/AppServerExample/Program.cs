@@ -81,11 +81,11 @@ namespace AppServerExample
             kernel.Bind<IWcfWorkersFeed>().ToConstant(workers);
             kernel.Bind<IRunningWorkersRepository>().ToConstant(workers);
 
-            Console.WriteLine("site config: " + kernel.Get<IRawWorkerConfigsRepository>().GetSiteConfigXml());
+            var configs = kernel.Get<IRawWorkerConfigsRepository>();
+            Console.WriteLine("site config: " + configs.GetSiteConfigXml());
             kernel.Get<IAppServer>().Reload();
 
             var app = workers.All().First().Configuration;
-            var configs = kernel.Get<IRawWorkerConfigsRepository>();
             Console.WriteLine("config of " + app.AppCode + ": " + configs.GetAppConfigXml(app.AppCode, app.ConfigHash));
             Console.WriteLine("runtime of " + app.AppCode + ": " + configs.GetAppRuntimeXml(app.AppCode, app.RuntimeHash));
             Console.WriteLine("master feed: " + kernel.Get<IWcfAddresses>().MasterFeedUrl);
