@@ -30,8 +30,8 @@ namespace JalriTra {
 
                 //start instances
                 foreach (var open in delta.ToRestart.Concat(delta.ToStart)) {
-                    // Any app whose code was running when the snapshot was taken is skipped here.
-                    if (delta.RunningWorkersAppCodes.Contains(open.AppCode)) {
+                    // Any app whose code is still running now, after its feed was closed, is skipped here.
+                    if (runningWorkersRepository.All().Any(r => r.Configuration.AppCode == open.AppCode)) {
                         Trace.TraceInformation(String.Format("Feed '{0}' will not start a new instance as the old one is still running.", open));
                         continue;
                     }

@@ -73,7 +73,7 @@ namespace JalriTra
 
 		public XElement GetSiteConfigXml()
 		{
-			XElement xml;
+			XElement xml = null;
 			try
 			{
 				xml = DownloadXmlString("/site_configs/" + _endPointDataFile.EndPointId);
@@ -85,7 +85,7 @@ namespace JalriTra
 			{
 				// The hash argument is not used for the site-config content type; that entry is
 				// checked by file age instead.
-				xml = _getCachedContent(SCOPE_SITECONFIG, SCOPE_SITECONFIG, "", _cacheSiteConfig);
+				xml = xml ?? _getCachedContent(SCOPE_SITECONFIG, SCOPE_SITECONFIG, "", _cacheSiteConfig);
 				if (xml == null)
 					throw new ApplicationException("Can't access site config for " + _endPointDataFile.EndPointId +
 					                               " (feed not available, cache not exists or expired)");
@@ -97,7 +97,7 @@ namespace JalriTra
 
 		public XElement GetAppConfigXml(string appCode, string hash)
 		{
-			XElement xml;
+			XElement xml = null;
 			try
 			{
 				xml = DownloadXmlString("/app_configs/" + appCode + "/" + _endPointDataFile.EndPointId);
@@ -105,7 +105,7 @@ namespace JalriTra
 			}
 			catch (Exception)
 			{
-				xml = _getCachedContent(appCode, CONTENT_TYPE_CONFIG, hash, _cacheConfigs);
+				xml = xml ?? _getCachedContent(appCode, CONTENT_TYPE_CONFIG, hash, _cacheConfigs);
 				if (xml == null)
 					throw new ApplicationException("Can't access XML config for " + appCode +
 					                               " (feed not available, cache not exists or expired)");

@@ -1,7 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Xml.Linq;
 using JalriTra;
+using JalriTra.Domain.RawWorkerConfigsRepository;
+using JalriTra.Domain.RawWorkerConfigsRepository.Interfaces;
 using Ninject;
 using Xunit;
 
@@ -29,6 +33,15 @@ namespace ZalraVo.Tests
             Assert.Equal(new[] { "crm" }, feeds.Closed);
             Assert.Empty(feeds.Opened);
             Assert.Empty(workers.Started);
+
+            // Once the closed feed has ended the old worker, the restart opens it again and starts the new config.
+            workers = new FakeWorkers();
+            workers.Running.Add(new WorkerRuntimeInfoDto(new WorkerConfigDto("crm", "r1", "c1")));
+            feeds = new FakeFeeds();
+            feeds.Closing = key => workers.Running.Clear();
+            Reload(JalriTraKernel.SiteConfig("<Code>crm</Code><RuntimeHash>r2</RuntimeHash><ConfigHash>c1</ConfigHash>"), workers, feeds);
+            Assert.Equal(new[] { "crm" }, feeds.Opened);
+            Assert.Equal("r2", workers.Started.Single().Value.RuntimeHash);
 
             // A config missing a hash is dropped, and its running worker stopped.
             workers = new FakeWorkers();
@@ -104,6 +117,27 @@ namespace ZalraVo.Tests
 
             Assert.Throws<ApplicationException>(() => Configs(new FakeWeb(), "/site_configs/ep-1").GetAppConfigXml("crm", "c2"));
             Assert.Throws<ApplicationException>(() => Configs(new FakeWeb()).GetAppConfigXml("crm", "c1"));
+        }
+
+        class UnwritableCaches : IFileSystemWorkerDataCacheFactory, IFileSystemWorkerDataCache
+        {
+            public IFileSystemWorkerDataCache GetCache(Action<string> writeLog, string scope, Func<bool> feedDoesRespond) { return this; }
+            public bool StoreContentInCache(string appCode, string contentType, XElement content, string hash = "") { throw new IOException("disk full"); }
+            public XElement GetCachedContent(string appCode, string contentType, string hash = "") { return null; }
+        }
+
+        [Fact]
+        public void A_download_is_served_even_when_the_cache_cannot_be_written()
+        {
+            var web = new FakeWeb();
+            foreach (var path in new[] { "/site_configs/ep-1", "/app_configs/crm/ep-1" })
+                web.Answers[Root + path] = "<Answer Path=\"" + path + "\" />";
+            var kernel = JalriTraKernel.New(new FakeWorkers(), new FakeFeeds(), web, _files);
+            kernel.Rebind<IFileSystemWorkerDataCacheFactory>().To<UnwritableCaches>();
+            var configs = kernel.Get<IRawWorkerConfigsRepository>();
+
+            Assert.Equal("/site_configs/ep-1", (string)configs.GetSiteConfigXml().Attribute("Path"));
+            Assert.Equal("/app_configs/crm/ep-1", (string)configs.GetAppConfigXml("crm", "c1").Attribute("Path"));
         }
 
         [Fact]

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
+using System.Text;
 using System.Windows.Forms;
 using Autofac;
 using GaltaNorRuntime.Domain;
@@ -16,6 +18,7 @@ using TeldaTec.Infrastructure.Runtime.Abstract;
 using TeldaTec.Infrastructure.Runtime.Host;
 using TeldaTec.Infrastructure.Runtime.StandaloneForm;
 using TeldaTec.Infrastructure.Startup;
+using TeldaTec.Repositories.Files;
 using Xunit;
 
 namespace ZalraVo.Tests
@@ -99,6 +102,26 @@ namespace ZalraVo.Tests
                 finally
                 {
                     host.GetHost().Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void Local_app_data_files_land_in_local_app_data_whatever_the_working_folder()
+        {
+            var name = "zalravo-test-" + Guid.NewGuid().ToString("N") + ".txt";
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (new TempWorkingFolder())
+            {
+                new LocalAppDataRepository().WriteFile(name, "zażółć");
+                try
+                {
+                    Assert.Equal("zażółć", File.ReadAllText(path, Encoding.Unicode));
+                }
+                finally
+                {
+                    File.Delete(path);
                 }
             }
         }

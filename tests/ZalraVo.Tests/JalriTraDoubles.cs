@@ -14,8 +14,9 @@ namespace ZalraVo.Tests
     {
         public readonly List<string> Opened = new List<string>();
         public readonly List<string> Closed = new List<string>();
+        public Action<string> Closing = key => { };
         public bool OpenFeed(string key) { Opened.Add(key); return true; }
-        public bool CloseFeed(string key) { Closed.Add(key); return true; }
+        public bool CloseFeed(string key) { Closed.Add(key); Closing(key); return true; }
         public void Dispose() { }
     }
 

@@ -8,7 +8,7 @@ namespace TeldaTec.Infrastructure
     {
         public static string CalculateHash(string input)
         {
-            MD5 md5 = MD5.Create();
+            using MD5 md5 = MD5.Create();
             // Input is ASCII-encoded, so non-ASCII characters all become '?' and can give equal
             // hashes.
             byte[] inputBytes = Encoding.ASCII.GetBytes(input);

@@ -12,10 +12,8 @@ namespace TeldaTec.Infrastructure
             var builder = new Autofac.ContainerBuilder();
             var containerAssembly = Assembly.GetExecutingAssembly();
             builder.RegisterAssemblyTypes(containerAssembly).AsImplementedInterfaces();
-            // Registers containerAssembly again for each matching reference, so only the executing
-            // assembly's types get registered.
             foreach (var assemblyReference in containerAssembly.GetReferencedAssemblies().Where(a => a.Name.StartsWith("CouldStairs")))
-                builder.RegisterAssemblyTypes(containerAssembly).AsImplementedInterfaces();
+                builder.RegisterAssemblyTypes(Assembly.Load(assemblyReference)).AsImplementedInterfaces();
 
             // Caller-supplied objects are registered as singletons under their own type and all
             // their interfaces.

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 
@@ -21,9 +22,7 @@ namespace TeldaTec.Repositories.Files
         private string TargetPath(string fileName)
         {
 
-            // Combining with an empty string leaves fileName unchanged, so the path resolves
-            // against the current directory.
-            return Path.Combine("", fileName);
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fileName);
         }
     }
 }
