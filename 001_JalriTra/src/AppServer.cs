@@ -6,7 +6,7 @@ namespace JalriTra {
     {
         private readonly Action _reload;
 
-        public AppServer(IWorkerDelta appsDelta, IAppsIntances appsIntances)
+        public AppServer(IWorkerDelta appsDelta, IAppsInstances appsInstances)
         {
             // Each reload takes one fresh snapshot and applies it straight away, with nothing kept
             // between calls.
@@ -17,7 +17,7 @@ namespace JalriTra {
                 Trace.TraceInformation("appsDeltaSnapshot=" + appsDeltaSnapshot);
                 
                 Trace.TraceInformation("calling ApplyDelta ...");
-                appsIntances.ApplyDelta(appsDeltaSnapshot);
+                appsInstances.ApplyDelta(appsDeltaSnapshot);
             };
         }
 

@@ -3,10 +3,10 @@ using System;
 
 namespace JalriTra {
     class MultiSourceRawWorkerConfigsRepository : IRawWorkerConfigsRepository {
-        private readonly WebRawWrokerConfigsRepository _webRepository;
+        private readonly WebRawWorkerConfigsRepository _webRepository;
         private readonly FileSystemRawWorkerConfigsRepository _fsRepository;
 
-        public MultiSourceRawWorkerConfigsRepository(WebRawWrokerConfigsRepository webRepository, FileSystemRawWorkerConfigsRepository fsRepository) {
+        public MultiSourceRawWorkerConfigsRepository(WebRawWorkerConfigsRepository webRepository, FileSystemRawWorkerConfigsRepository fsRepository) {
             _webRepository = webRepository;
             _fsRepository = fsRepository;
         }

@@ -5,10 +5,10 @@ using System;
 
 namespace JalriTra {
     public class WorkerConfigsRepository : IWorkerConfigsRepository{
-        private readonly IRawWorkerConfigsRepository _rawDepoymentConfigRepository;
+        private readonly IRawWorkerConfigsRepository _rawDeploymentConfigRepository;
 
-        public WorkerConfigsRepository(IRawWorkerConfigsRepository rawDepoymentConfigRepository) {
-            _rawDepoymentConfigRepository = rawDepoymentConfigRepository;
+        public WorkerConfigsRepository(IRawWorkerConfigsRepository rawDeploymentConfigRepository) {
+            _rawDeploymentConfigRepository = rawDeploymentConfigRepository;
         }
 
         /// <summary>
@@ -16,21 +16,21 @@ namespace JalriTra {
         /// again on every enumeration.
         /// </summary>
         public IEnumerable<WorkerConfigDto> All() {
-            var x = _rawDepoymentConfigRepository.GetSiteConfigXml();
-            System.Diagnostics.Trace.TraceInformation((string.Format("SiteConfigXml: {0}", x)));
+            var siteConfigXml = _rawDeploymentConfigRepository.GetSiteConfigXml();
+            System.Diagnostics.Trace.TraceInformation((string.Format("SiteConfigXml: {0}", siteConfigXml)));
 
             // A document without Apps gives an empty sequence.
-            var apps = x.Element("Apps")?.Descendants("AppConfig") ?? Enumerable.Empty<XElement>();
+            var apps = siteConfigXml.Element("Apps")?.Descendants("AppConfig") ?? Enumerable.Empty<XElement>();
 
-            foreach (var con in apps) {
+            foreach (var appConfig in apps) {
                 // Code must occur exactly once per AppConfig, or Single throws. Missing hashes
                 // become null, and those configs are later filtered out. The Stream element fills
                 // Version.
                 yield return new WorkerConfigDto(
-                    con.Descendants("Code").Single().Value,
-                    con.Descendants("RuntimeHash").FirstOrDefault()?.Value,
-                    con.Descendants("ConfigHash").FirstOrDefault()?.Value,
-                    con.Descendants("Stream").FirstOrDefault()?.Value
+                    appConfig.Descendants("Code").Single().Value,
+                    appConfig.Descendants("RuntimeHash").FirstOrDefault()?.Value,
+                    appConfig.Descendants("ConfigHash").FirstOrDefault()?.Value,
+                    appConfig.Descendants("Stream").FirstOrDefault()?.Value
                 );
             }
         }
@@ -38,9 +38,9 @@ namespace JalriTra {
 
     public class WorkerConfigDto
     {
-        public WorkerConfigDto(string processCode, string runtimeHash, string configHash, string version = "")
+        public WorkerConfigDto(string appCode, string runtimeHash, string configHash, string version = "")
         {
-            AppCode = processCode;
+            AppCode = appCode;
             RuntimeHash = runtimeHash;
             ConfigHash = configHash;
             Version = version;

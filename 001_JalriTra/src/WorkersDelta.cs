@@ -5,13 +5,13 @@ using System;
 
 namespace JalriTra {
     public class WorkersDelta : IWorkerDelta {
-        private readonly Func<WorkerDeltaSnapshotDto> _makeSnapsthot;
+        private readonly Func<WorkerDeltaSnapshotDto> _makeSnapshot;
 
         public WorkersDelta(IWorkerConfigsRepository workerConfigsRepository, IRunningWorkersRepository runningWorkersRepository)
         {
             // The snapshot is rebuilt on every call, so it reflects the configuration and workers
             // at that moment.
-            _makeSnapsthot = () => {
+            _makeSnapshot = () => {
                 var toStart = new List<WorkerConfigDto>();
                 var toRestart = new List<WorkerConfigDto>();
                 var toStop = new List<WorkerRuntimeInfoDto>();
@@ -60,7 +60,7 @@ namespace JalriTra {
         }
         
         public WorkerDeltaSnapshotDto MakeStateSnapshot() {
-            return _makeSnapsthot();
+            return _makeSnapshot();
         }
     }
 

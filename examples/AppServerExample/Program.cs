@@ -6,7 +6,7 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using JalriTra;
-using JalriTra.Instractructure;
+using JalriTra.Infrastructure;
 using Ninject;
 
 namespace AppServerExample

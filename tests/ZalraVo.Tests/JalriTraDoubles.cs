@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using JalriTra;
-using JalriTra.Instractructure;
+using JalriTra.Infrastructure;
 using Ninject;
 
 namespace ZalraVo.Tests

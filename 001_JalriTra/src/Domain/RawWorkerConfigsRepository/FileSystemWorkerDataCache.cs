@@ -63,13 +63,13 @@ namespace JalriTra.Domain.RawWorkerConfigsRepository
 			// The file name ignores the hash, so there is one file pair per app code and type.
 			// Storing a new hash overwrites the previous copy.
 			string name = _cacheFileNameBuilder.BuildFilename(appCode, contentType, hash);
-			string path1 = System.IO.Path.Combine(_cachePath, name + ".dat");
-			string path2 = System.IO.Path.Combine(_cachePath, name + ".hdr");
+			string dataPath = System.IO.Path.Combine(_cachePath, name + ".dat");
+			string hashPath = System.IO.Path.Combine(_cachePath, name + ".hdr");
 			// The .dat file holds SensitiveString-encoded XML. The .hdr file holds the plain hash,
 			// which the repo compares on read.
 			var secureContent = new SensitiveString(content.ToString());
-			var written = WriteToFile(path1, secureContent.WriteString());
-			var writtenHash = WriteToFile(path2, hash);
+			var written = WriteToFile(dataPath, secureContent.WriteString());
+			var writtenHash = WriteToFile(hashPath, hash);
 			// Both writes are always attempted; the result is true only if both succeeded.
 			return written && writtenHash;
 		}

@@ -36,14 +36,14 @@ namespace JalriTra.Domain.RawWorkerConfigsRepository.DataCache
                 DateTime lastWriteTimeUtc = _dataFileCacheManager.GetLastWriteTimeUtc(path);
                 // Cutoff is now minus the expiry: with 259,200 s, a file written over 3 days ago
                 // is expired.
-                DateTime dateTime = DateTime.UtcNow.AddSeconds(_cacheTimeSec * -1.0);
-                if (dateTime > lastWriteTimeUtc)
+                DateTime expiryCutoff = DateTime.UtcNow.AddSeconds(_cacheTimeSec * -1.0);
+                if (expiryCutoff > lastWriteTimeUtc)
                 {
                     // An expired copy is still returned while the feed is unreachable, however old
                     // it is. This costs a probe request.
                     if (!_feedIsResponsive())
                         return readCachedfile(path);
-                    _writeLog(string.Format("File expired, exp={0}, write_time={1}", dateTime, lastWriteTimeUtc));
+                    _writeLog(string.Format("File expired, exp={0}, write_time={1}", expiryCutoff, lastWriteTimeUtc));
                     return null;
                 }
                 // Read or parse errors give null but leave the file in place.
@@ -74,39 +74,39 @@ namespace JalriTra.Domain.RawWorkerConfigsRepository.DataCache
         {
             _writeLog("GetCachedContentByHash call (" + appCode + ", " + contentType + ", " + hash + ")");
             string name = _cacheFileNameBuilder.BuildFilename(appCode, contentType, hash);
-            string path1 = _dataFileCacheManager.CreatePath(_cachePath, name + ".dat");
-            string path2 =  _dataFileCacheManager.CreatePath(_cachePath, name + ".hdr");
-            if (_dataFileCacheManager.DoesFileExists(path2) && _dataFileCacheManager.DoesFileExists(path1))
+            string dataPath = _dataFileCacheManager.CreatePath(_cachePath, name + ".dat");
+            string hashPath =  _dataFileCacheManager.CreatePath(_cachePath, name + ".hdr");
+            if (_dataFileCacheManager.DoesFileExists(hashPath) && _dataFileCacheManager.DoesFileExists(dataPath))
             {
                 try
                 {
                     // On a mismatch, an unreachable feed still gets the old copy. A reachable feed
                     // deletes both files so the caller downloads again.
-                    if (_dataFileCacheManager.GetSensitiveContent(path2) != hash)
+                    if (_dataFileCacheManager.GetSensitiveContent(hashPath) != hash)
                     {
                         if (!_feedIsResponsive())
-                            return _dataFileCacheManager.GetSensitiveXmlContent(path1);
-                        this.DeleteFileFromCache(path1);
-                        this.DeleteFileFromCache(path2);
+                            return _dataFileCacheManager.GetSensitiveXmlContent(dataPath);
+                        this.DeleteFileFromCache(dataPath);
+                        this.DeleteFileFromCache(hashPath);
                         _writeLog("Runtime hash mismatch");
                         return null;
                     }
-                    return _dataFileCacheManager.GetSensitiveXmlContent(path1);
+                    return _dataFileCacheManager.GetSensitiveXmlContent(dataPath);
                 }
                 catch (Exception ex)
                 {
                     // A failed read deletes both files, so a corrupt pair is not retried.
                     _writeLog("Can't read file cache: " + ex.Message);
-                    this.DeleteFileFromCache(path1);
-                    this.DeleteFileFromCache(path2);
+                    this.DeleteFileFromCache(dataPath);
+                    this.DeleteFileFromCache(hashPath);
                     return null;
                 }
             }
             // If only one file of the pair exists it is deleted, so half-written pairs do not
             // linger.
             _writeLog("Cache not exists");
-            this.DeleteFileFromCache(path1);
-            this.DeleteFileFromCache(path2);
+            this.DeleteFileFromCache(dataPath);
+            this.DeleteFileFromCache(hashPath);
             return null;
         }
     }

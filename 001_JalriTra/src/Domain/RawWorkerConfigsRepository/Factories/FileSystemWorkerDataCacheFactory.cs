@@ -16,11 +16,11 @@ namespace JalriTra.Domain.RawWorkerConfigsRepository.Factories
             // A fresh manager and name builder are made per call and shared by this repo and
             // cache, so both map to the same files.
             var dataFileCacheManager = new DataFileCacheManager();
-            var cacheFileNameBulder = new CacheFileNameBuilder();
-            var repo = new FileSystemWorkerDataCacheRepo(writeLog, scope, (int)TimeSpan.FromDays(CONFIGS_EXP_IN_DAYS).TotalSeconds, false, feedDoesRespond, dataFileCacheManager, cacheFileNameBulder);
+            var cacheFileNameBuilder = new CacheFileNameBuilder();
+            var repo = new FileSystemWorkerDataCacheRepo(writeLog, scope, (int)TimeSpan.FromDays(CONFIGS_EXP_IN_DAYS).TotalSeconds, false, feedDoesRespond, dataFileCacheManager, cacheFileNameBuilder);
             // Auto mode is passed as false, so content types outside the switch always use
             // age-based lookup.
-            return new FileSystemWorkerDataCache(repo, writeLog, scope, (int)TimeSpan.FromDays(CONFIGS_EXP_IN_DAYS).TotalSeconds, false, dataFileCacheManager, cacheFileNameBulder);
+            return new FileSystemWorkerDataCache(repo, writeLog, scope, (int)TimeSpan.FromDays(CONFIGS_EXP_IN_DAYS).TotalSeconds, false, dataFileCacheManager, cacheFileNameBuilder);
         }
     }
 }

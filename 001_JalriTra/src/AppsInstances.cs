@@ -4,10 +4,10 @@ using System.Linq;
 using System.Threading;
 
 namespace JalriTra {
-    public class AppsIntances : IAppsIntances {
+    public class AppsInstances : IAppsInstances {
         private readonly Action<WorkerDeltaSnapshotDto> _applyDelta;
 
-        public AppsIntances(IWcfWorkersFeed wcfAppsFeeds, IRunningWorkersRepository runningWorkersRepository) {
+        public AppsInstances(IWcfWorkersFeed wcfAppsFeeds, IRunningWorkersRepository runningWorkersRepository) {
             this._applyDelta = delta => {
                 // do restarts
                 foreach(var restart in delta.ToRestart) {

@@ -1,6 +1,6 @@
 namespace JalriTra
 {
-	public interface IAppsIntances
+	public interface IAppsInstances
 	{
 		void ApplyDelta(WorkerDeltaSnapshotDto delta);
 	}

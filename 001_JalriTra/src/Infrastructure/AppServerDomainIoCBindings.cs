@@ -3,7 +3,7 @@ using JalriTra.Domain.RawWorkerConfigsRepository;
 using JalriTra.Domain.RawWorkerConfigsRepository.Factories;
 using JalriTra.Domain.RawWorkerConfigsRepository.Interfaces;
 
-namespace JalriTra.Instractructure
+namespace JalriTra.Infrastructure
 {
 	/// <summary>
 	/// Every binding is a singleton, so each type has one shared instance per kernel.
@@ -21,10 +21,10 @@ namespace JalriTra.Instractructure
             Bind<IFileSystemWorkerDataCacheFactory>().To<FileSystemWorkerDataCacheFactory>().InSingletonScope();
 			// Self-bindings make the concrete web and file-system repositories resolvable by
 			// class, each as a singleton.
-			Bind<WebRawWrokerConfigsRepository>().To<WebRawWrokerConfigsRepository>().InSingletonScope();
+			Bind<WebRawWorkerConfigsRepository>().To<WebRawWorkerConfigsRepository>().InSingletonScope();
 			Bind<FileSystemRawWorkerConfigsRepository>().To<FileSystemRawWorkerConfigsRepository>().InSingletonScope();
 
-			Bind<IAppsIntances>().To<AppsIntances>().InSingletonScope();
+			Bind<IAppsInstances>().To<AppsInstances>().InSingletonScope();
 			Bind<IWorkerDelta>().To<WorkersDelta>().InSingletonScope();
 			Bind<IWcfAddresses>().To<WcfAddresses>().InSingletonScope();
 			Bind<IEndPointDataFile>().To<EndPointDataFile>().InSingletonScope();

@@ -9,7 +9,7 @@ namespace JalriTra
 	/// Gets site, app config and runtime XML from the feed and keeps a per-scope disk copy of each.
 	/// If the feed is unreachable it falls back to that copy, and throws if no usable copy exists.
 	/// </summary>
-	public class WebRawWrokerConfigsRepository : IRawWorkerConfigsRepository
+	public class WebRawWorkerConfigsRepository : IRawWorkerConfigsRepository
 	{
 		private readonly IEndPointFeedResourceClient _webClient;
 		private readonly IEndPointDataFile _endPointDataFile;
@@ -30,7 +30,7 @@ namespace JalriTra
 		private const string CONTENT_TYPE_CONFIG = "config";
 		private const string CONTENT_TYPE_RUNTIME = "runtime";
 
-		public WebRawWrokerConfigsRepository(IEndPointFeedResourceClient webClient, IEndPointDataFile endPointDataFile,
+		public WebRawWorkerConfigsRepository(IEndPointFeedResourceClient webClient, IEndPointDataFile endPointDataFile,
 			IFileSystemWorkerDataCacheFactory fileSystemWorkerDataCacheFactory)
 		{
 			_webClient = webClient;
