@@ -120,7 +120,7 @@ namespace ZalraVo.Tests
         {
             public Action<string> OnResult;
             public readonly List<Exception> Errors = new List<Exception>();
-            public string Open(string taskRunTemplateXml, Action<string> onResult, TaskRunCallbacks taskRunCallbaks) { OnResult = onResult; return "net.pipe://localhost/test"; }
+            public string Open(string taskRunTemplateXml, Action<string> onResult, TaskRunCallbacks taskRunCallbacks) { OnResult = onResult; return "net.pipe://localhost/test"; }
             public IEnumerable<Exception> ClientSiteErrors => Errors;
             public void Dispose() { }
         }

@@ -203,15 +203,15 @@ namespace TeldaTec.ApplicationServices
 			return container;
 		}
 
-		IContainer BuildContainer(Action<ContainerBuilder> cotainerBuilderCustomizer = null)
+		IContainer BuildContainer(Action<ContainerBuilder> containerBuilderCustomizer = null)
 		{
 			var container = RegisterInternalTypes();
 
 			// The customizer runs after the internal registrations. In Autofac the last
 			// registration for a service becomes the default, so the customizer can replace
 			// internal ones.
-			if (cotainerBuilderCustomizer != null)
-				cotainerBuilderCustomizer(container);
+			if (containerBuilderCustomizer != null)
+				containerBuilderCustomizer(container);
 
 			return container.Build();
 		}

@@ -17,17 +17,17 @@ namespace TeldaTec.DomainServices
 {    
     class TaskRunService : IBusinessTaskRunService
     {
-        private readonly IEnvironmentConfigRepository _enviromentConfigRepository;
+        private readonly IEnvironmentConfigRepository _environmentConfigRepository;
         private readonly IEnvironmentInstanceService _environmentInstanceService;
-        private readonly XmlExportImportService _exportImportSerivce;
+        private readonly XmlExportImportService _exportImportService;
         private readonly TrustedXmlSigningService _trustedXmlSigningService;
 
 
-        public TaskRunService(IEnvironmentConfigRepository enviromentConfigRepository, IEnvironmentInstanceService environmentInstanceService, XmlExportImportService exportImportSerivce, TrustedXmlSigningService trustedXmlSigningService)
+        public TaskRunService(IEnvironmentConfigRepository environmentConfigRepository, IEnvironmentInstanceService environmentInstanceService, XmlExportImportService exportImportService, TrustedXmlSigningService trustedXmlSigningService)
         {
-            _enviromentConfigRepository = enviromentConfigRepository;
+            _environmentConfigRepository = environmentConfigRepository;
             _environmentInstanceService = environmentInstanceService;
-            _exportImportSerivce = exportImportSerivce;
+            _exportImportService = exportImportService;
             _trustedXmlSigningService = trustedXmlSigningService;
         }
 
@@ -39,9 +39,9 @@ namespace TeldaTec.DomainServices
         public Task<string> Queue(string taskRunTemplateXml, TaskRunCallbacks runCallbacks)
         {
             Trace.TraceInformation("FLOW:TaskRunService.Queue...");
-            var wtsk =  QueueOutProcess(taskRunTemplateXml, runCallbacks);
+            var workerTask =  QueueOutProcess(taskRunTemplateXml, runCallbacks);
             Trace.TraceInformation("FLOW:Queue done");
-            return wtsk;
+            return workerTask;
         }
 
         /// <summary>
@@ -57,18 +57,18 @@ namespace TeldaTec.DomainServices
                 // A dedicated thread, because RunTask blocks for the whole run. It is a foreground
                 // thread by default, so a normal process exit waits for it, though
                 // Environment.Exit does not.
-                var task = new Thread(() =>
+                var thread = new Thread(() =>
                 {
                     try
                     {
                         // The token source is never cancelled here, so the worker only ever sees a
                         // token that does not signal.
-                        using (var cancelationTokenSource = new CancellationTokenSource())
+                        using (var cancellationTokenSource = new CancellationTokenSource())
                         {
                             Trace.TraceInformation("FLOW:new TaskWorkerClient() ...");
                             var worker = new TaskWorkerClient();
                             Trace.TraceInformation("FLOW:worker.RunTask...");
-                            var xml = worker.RunTask(taskRunTemplateXml, runCallbacks,cancelationTokenSource.Token);
+                            var xml = worker.RunTask(taskRunTemplateXml, runCallbacks,cancellationTokenSource.Token);
                             Trace.TraceInformation("FLOW:worker.RunTask done");
                             tcs.SetResult(xml);
                         }
@@ -85,7 +85,7 @@ namespace TeldaTec.DomainServices
 
                 });
                 Trace.TraceInformation("FLOW starting thread ....");
-                task.Start();
+                thread.Start();
                 Trace.TraceInformation("FLOW starting thread end");
                 return tcs.Task;
             }

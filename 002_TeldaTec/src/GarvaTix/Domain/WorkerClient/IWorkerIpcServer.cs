@@ -9,7 +9,7 @@ namespace GarvaTix.Domain.WorkerClient
         /// <summary>
         /// Opens the server for one task run and returns a string; results arrive through onResult.
         /// </summary>
-        string Open(string taskRunTemplateXml, Action<string> onResult, TaskRunCallbacks taskRunCallbaks);
+        string Open(string taskRunTemplateXml, Action<string> onResult, TaskRunCallbacks taskRunCallbacks);
         /// <summary>
         /// Errors reported from the worker side, which an IWorkerErrorPolicy can evaluate.
         /// </summary>

@@ -32,7 +32,7 @@ namespace GarvaTix.Domain.WorkerClient
             _errorPolicy = errorPolicy;
         }
 
-        public string RunTask(string taskRunTemplateXml, GaltaNorRuntime.Domain.TaskRunCallbacks taskRunCallbaks, CancellationToken cancellationToken)
+        public string RunTask(string taskRunTemplateXml, GaltaNorRuntime.Domain.TaskRunCallbacks taskRunCallbacks, CancellationToken cancellationToken)
         {
             string result = null;
             // The server is opened before the worker starts, because the worker connects to the
@@ -44,7 +44,7 @@ namespace GarvaTix.Domain.WorkerClient
                     Trace.TraceInformation("FLOW:workerClient.RunTask ...");
                     // result is set from a WCF thread when the worker calls SetResult. It stays
                     // null if the worker never reports.
-                    var uriAddress = ipcServer.Value.Open(taskRunTemplateXml, r => { result = r; }, taskRunCallbaks);
+                    var uriAddress = ipcServer.Value.Open(taskRunTemplateXml, r => { result = r; }, taskRunCallbacks);
 
                     Trace.TraceInformation("FLOW:workerProcess.Value.Start ...");
                     workerProcess.Value.Start(uriAddress);

@@ -21,16 +21,16 @@ namespace GarvaTix.Domain.WorkerServer
     /// </summary>
     class TaskWorkerRunner : WorkerServer.ITaskRunner
     {
-        private readonly XmlExportImportService _exportImportSerivce;
+        private readonly XmlExportImportService _exportImportService;
         private readonly TrustedXmlSigningService _trustedXmlSigningService;
-        private readonly IEnvironmentConfigRepository _enviromentConfigRepository;
+        private readonly IEnvironmentConfigRepository _environmentConfigRepository;
         private readonly IEnvironmentRuntimeFactory _environmentRuntimeFactory;
 
-        public TaskWorkerRunner(XmlExportImportService exportImportSerivce, TrustedXmlSigningService trustedXmlSigningService, IEnvironmentConfigRepository enviromentConfigRepository, IEnvironmentRuntimeFactory environmentRuntimeFactory)
+        public TaskWorkerRunner(XmlExportImportService exportImportService, TrustedXmlSigningService trustedXmlSigningService, IEnvironmentConfigRepository environmentConfigRepository, IEnvironmentRuntimeFactory environmentRuntimeFactory)
         {
-            _exportImportSerivce = exportImportSerivce;
+            _exportImportService = exportImportService;
             _trustedXmlSigningService = trustedXmlSigningService;
-            _enviromentConfigRepository = enviromentConfigRepository;
+            _environmentConfigRepository = environmentConfigRepository;
             _environmentRuntimeFactory = environmentRuntimeFactory;
         }
 
@@ -40,15 +40,15 @@ namespace GarvaTix.Domain.WorkerServer
 
             // Import takes the signing service, so the template is checked against trusted
             // signatures before it is used.
-            var taskRunTemplate = _exportImportSerivce.ImportFromXml<TaskRunTemplate>(taskRunTemplateXml, _trustedXmlSigningService);
-            taskRunTemplate.Initialize(_trustedXmlSigningService, _exportImportSerivce);
+            var taskRunTemplate = _exportImportService.ImportFromXml<TaskRunTemplate>(taskRunTemplateXml, _trustedXmlSigningService);
+            taskRunTemplate.Initialize(_trustedXmlSigningService, _exportImportService);
 
             #endregion
 
             #region create task run
             
 
-            var settings = new TaskRunTemplateBoundedOnPremisesConfigs(taskRunTemplate, _enviromentConfigRepository);
+            var settings = new TaskRunTemplateBoundedOnPremisesConfigs(taskRunTemplate, _environmentConfigRepository);
             var runtime = new TaskRuntimeModel(settings, _environmentRuntimeFactory);
 
             var taskRun = new TaskInstance(runtime.ToTaskRuntime(taskCallbacks), taskCallbacks);

@@ -8,13 +8,13 @@ namespace TeldaTec.InfrastructureServices.Settings
     // Holds all settings for runtime
     class RuntimeSettings 
     {
-        private BootSettings _rootSettings;
+        private BootSettings _bootSettings;
         private EndPointRuntimeSettings _generatedSettings;
         private SharedSettings _sharedSettings;
 
-        public RuntimeSettings(BootSettings staticSettings,EndPointRuntimeSettings generatedSettings, SharedSettings sharedSettings)
+        public RuntimeSettings(BootSettings bootSettings,EndPointRuntimeSettings generatedSettings, SharedSettings sharedSettings)
         {
-            _rootSettings = staticSettings;
+            _bootSettings = bootSettings;
             _generatedSettings = generatedSettings;
             _sharedSettings = sharedSettings;
         }

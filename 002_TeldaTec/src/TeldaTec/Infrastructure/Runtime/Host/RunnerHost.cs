@@ -10,7 +10,7 @@ namespace TeldaTec.Infrastructure.Runtime.Host
     /// </summary>
     internal class RunnerHost
     {
-        readonly string pipeAdress = "net.pipe://localhost/";
+        readonly string pipeAddress = "net.pipe://localhost/";
 
         private ServiceHost host;
 
@@ -18,8 +18,8 @@ namespace TeldaTec.Infrastructure.Runtime.Host
         {
             // The URI segment is a hash of the current directory. Each install folder gets its own
             // pipe, and a second instance from the same folder cannot open the same address.
-            var md5Hashhed = MD5HashCreator.CalculateHash(Directory.GetCurrentDirectory()); 
-            host = new ServiceHost(runner, new Uri(pipeAdress + md5Hashhed + "/"));
+            var md5Hashed = MD5HashCreator.CalculateHash(Directory.GetCurrentDirectory()); 
+            host = new ServiceHost(runner, new Uri(pipeAddress + md5Hashed + "/"));
             host.AddServiceEndpoint(typeof(IStandaloneRunnerService), new NetNamedPipeBinding(), "ZalraVoHost");
             host.Open();
         }
