@@ -49,8 +49,7 @@ namespace JalriTra
             var value = xEndPointConfigContent.Descendants("Key")
                 .Where(k => k.Value == keyName).FirstOrDefault()?.Parent?.Descendants("Value").FirstOrDefault()?.Value;
 
-            var ss = new SensitiveString();
-            return ss.ReadString(value);
+            return new SensitiveString().ReadString(value);
         }
 
         public string EndPointId { get; private set; }

@@ -17,7 +17,7 @@ namespace JalriTra {
         /// </summary>
         public IEnumerable<WorkerConfigDto> All() {
             var siteConfigXml = _rawDeploymentConfigRepository.GetSiteConfigXml();
-            System.Diagnostics.Trace.TraceInformation((string.Format("SiteConfigXml: {0}", siteConfigXml)));
+            System.Diagnostics.Trace.TraceInformation(string.Format("SiteConfigXml: {0}", siteConfigXml));
 
             // A document without Apps gives an empty sequence.
             var apps = siteConfigXml.Element("Apps")?.Descendants("AppConfig") ?? Enumerable.Empty<XElement>();

@@ -18,14 +18,12 @@ namespace JalriTra {
 
                 // Configs lacking either hash are dropped, so a running worker for such an app
                 // lands in toStop. A duplicate AppCode in the configs makes ToDictionary throw.
-                var validConfigs = workerConfigsRepository.All().ToList().Where(a => !string.IsNullOrEmpty(a.RuntimeHash) && !string.IsNullOrEmpty(a.ConfigHash)).ToList().ToDictionary(c => c.AppCode, c => c);
-                var validConfigsString = string.Join(",", validConfigs.Keys.ToArray());
-                Trace.TraceInformation("valid configs: " + validConfigsString);
+                var validConfigs = workerConfigsRepository.All().Where(a => !string.IsNullOrEmpty(a.RuntimeHash) && !string.IsNullOrEmpty(a.ConfigHash)).ToDictionary(c => c.AppCode, c => c);
+                Trace.TraceInformation("valid configs: " + string.Join(",", validConfigs.Keys));
 
-                var workers = runningWorkersRepository.All().ToList().ToLookup(r => r.Configuration.AppCode, r => r);
+                var workers = runningWorkersRepository.All().ToLookup(r => r.Configuration.AppCode, r => r);
                 var runningWorkersAppCodes = workers.Select(c => c.Key).ToList();
-                var runningWorkerAppCodesString = string.Join(",", runningWorkersAppCodes);
-                Trace.TraceInformation("running workers: " + runningWorkerAppCodesString);
+                Trace.TraceInformation("running workers: " + string.Join(",", runningWorkersAppCodes));
 
                 foreach (var worker in workers) {
                     // A group with several workers is neither restarted nor stopped. Because the

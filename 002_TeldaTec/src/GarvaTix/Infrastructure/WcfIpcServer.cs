@@ -95,10 +95,8 @@ namespace GarvaTix.Infrastructure
 
             // A new GUID is appended so each run gets its own pipe address. Concurrent runs
             // therefore never share one address.
-            var addressGuid = "net.pipe://localhost/CloudStairs.Worker/Run" + "-" + Guid.NewGuid().ToString("N");
-            var service_address = new Uri(addressGuid);
-
-            var serviceHost = new ServiceHost(service, service_address);
+            var addressGuid = NetNamedPipeBindingFactory.SERVICE_ADDRESS + "-" + Guid.NewGuid().ToString("N");
+            var serviceHost = new ServiceHost(service, new Uri(addressGuid));
             serviceHost.AddServiceEndpoint(typeof(IWorkerMaster), new NetNamedPipeBindingFactory().CreateBinding(), "");
             // Open fails if the host does not start within 5 seconds.
             serviceHost.Open(new TimeSpan(0, 0, 5));

@@ -9,7 +9,7 @@ namespace TeldaTec.Infrastructure
     {
         public ContainerBuilder BuilderInstance(params object[] customObjects)
         {
-            var builder = new Autofac.ContainerBuilder();
+            var builder = new ContainerBuilder();
             var containerAssembly = Assembly.GetExecutingAssembly();
             builder.RegisterAssemblyTypes(containerAssembly).AsImplementedInterfaces();
             foreach (var assemblyReference in containerAssembly.GetReferencedAssemblies().Where(a => a.Name.StartsWith("CouldStairs")))

@@ -28,7 +28,7 @@ namespace JalriTra.Domain.RawWorkerConfigsRepository.DataCache
         public BaseFileSystemDataCache(Action<string> writeLog, string scope, int seconds, bool auto, IDataFileCacheManager dataFileCacheManager)
         {
             _writeLog = writeLog;
-            _cacheTimeSec = (double)seconds;
+            _cacheTimeSec = seconds;
             _autoModeNoExpiration = auto;
             // The hash serves only as a folder name, giving each working directory its own cache.
             // A process started elsewhere sees a different cache.

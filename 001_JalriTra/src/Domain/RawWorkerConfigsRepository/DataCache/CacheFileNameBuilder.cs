@@ -7,7 +7,7 @@ namespace JalriTra.Domain.RawWorkerConfigsRepository.DataCache
         public string BuildFilename(string appCode, string contentType, string hash)
         {
             // The hash plays no part: ("app1", "config", any hash) gives "app1_config".
-            return (appCode + "_" + contentType)??"";
+            return appCode + "_" + contentType;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace GarvaTix.Domain.WorkerClient
             _errorPolicy = errorPolicy;
         }
 
-        public string RunTask(string taskRunTemplateXml, GaltaNorRuntime.Domain.TaskRunCallbacks taskRunCallbacks, CancellationToken cancellationToken)
+        public string RunTask(string taskRunTemplateXml, TaskRunCallbacks taskRunCallbacks, CancellationToken cancellationToken)
         {
             string result = null;
             // The server is opened before the worker starts, because the worker connects to the
