@@ -42,18 +42,18 @@ namespace JalriTra.Domain.RawWorkerConfigsRepository.DataCache
                     // An expired copy is still returned while the feed is unreachable, however old
                     // it is. This costs a probe request.
                     if (!_feedIsResponsive())
-                        return readCachedfile(path);
+                        return ReadCachedFile(path);
                     _writeLog(string.Format("File expired, exp={0}, write_time={1}", expiryCutoff, lastWriteTimeUtc));
                     return null;
                 }
                 // Read or parse errors give null but leave the file in place.
-                return readCachedfile(path);
+                return ReadCachedFile(path);
             }
             _writeLog("Cache file not exists");
             return null;
         }
 
-        private XElement readCachedfile(string path)
+        private XElement ReadCachedFile(string path)
         {
             try
             {
